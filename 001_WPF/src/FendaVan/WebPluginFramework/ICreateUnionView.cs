@@ -1,0 +1,8 @@
+using System;
+
+
+namespace FendaVan.WebPluginFramework {
+    public interface ICreateUnionView {
+        Type[] GetChildViewType();
+    }
+}

@@ -1,0 +1,7 @@
+using Forks.EnterpriseServices.SqlDoms;
+
+namespace FendaVan.WebPluginFramework {
+    public interface ICreateView {
+        ISqlDom CreateView();
+    }
+}

@@ -1,0 +1,5 @@
+namespace FendaVan.WebPluginFramework {
+    public interface IPluginClass {
+        void OnInit();
+    }
+}

@@ -1,0 +1,5 @@
+namespace FendaVan.WebPluginFramework {
+    public interface IPluginClassUnload: IPluginClass {
+        void OnUnload();
+    }
+}

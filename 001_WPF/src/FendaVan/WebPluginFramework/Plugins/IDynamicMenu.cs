@@ -1,0 +1,7 @@
+using System.Collections.Generic;
+
+namespace FendaVan.WebPluginFramework.Plugins {
+    public interface IDynamicMenu {
+        IList<PluginMenu> GetSubMenus();
+    }
+}

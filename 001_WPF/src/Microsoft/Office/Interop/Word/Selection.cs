@@ -1,0 +1,37 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Word
+{
+    [ComImport]
+    [Guid("00020975-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    [DefaultMember("Text")]
+    public interface Selection
+    {
+        [DispId(400)]
+        Range Range
+        {
+            [DispId(400)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+
+        [DispId(0)]
+        string Text
+        {
+            [DispId(0)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+            [DispId(0)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: MarshalAs(UnmanagedType.BStr)]
+            [param: In]
+            set;
+        }
+    }
+}

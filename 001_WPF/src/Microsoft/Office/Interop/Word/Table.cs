@@ -1,0 +1,28 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Word
+{
+    [ComImport]
+    [Guid("00020951-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    [DefaultMember("Range")]
+    public interface Table
+    {
+        [DispId(0)]
+        Range Range
+        {
+            [DispId(0)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+
+        [DispId(17)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Cell Cell([In] int Row, [In] int Column);
+    }
+}

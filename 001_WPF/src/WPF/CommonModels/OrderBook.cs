@@ -1,0 +1,8 @@
+namespace WPF.CommonModels
+{
+    internal class OrderBook
+    {
+        OrderBookOrder[] Asks { get; set; }
+        OrderBookOrder[] Bids { get; set; }
+    }
+}

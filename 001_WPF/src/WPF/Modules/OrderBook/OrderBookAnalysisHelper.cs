@@ -1,0 +1,7 @@
+namespace WPF.Modules.OrderBook
+{
+    class OrderBookAnalysisHelper
+    {
+        
+    }
+}

@@ -1,0 +1,16 @@
+using ProfTraderDesktop.Core;
+using ProfTraderDesktop.Core.Interfaces;
+using ProfTraderDesktop.Core.Services.OrderBook;
+using Prism.Ioc;
+using Prism.Modularity;
+using ccxt;
+
+namespace WPF.Modules.OrderBook
+{
+    partial class OrderBookModule: IModule
+    {
+        public void OnInitialized(IContainerProvider containerProvider)
+        {
+        }
+    }
+}

@@ -1,0 +1,193 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Data;
+using System.Data.SqlClient;
+using ASP;
+
+namespace WPF
+{
+    /// <summary>
+    /// Логика взаимодействия для Pacient.xaml
+    /// </summary>
+    public partial class Pacient : Window
+    {
+        private string QR = "";
+        public Pacient()
+        {
+            InitializeComponent();
+
+            ChangeSize((int)this.Width, (int)this.Height);
+        }
+        private void dgFill(string qr)
+        {
+            DBConnection dBConnection = new DBConnection();
+            DBConnection.qrPacient = qr;
+            dBConnection.PacientFill();
+            dgZapis.ItemsSource = dBConnection.dtPacient.DefaultView;
+            //скрываем столбцы
+            dgZapis.Columns[0].Visibility = System.Windows.Visibility.Collapsed;
+            dgZapis.Columns[4].Visibility = System.Windows.Visibility.Collapsed;
+
+        }
+
+        private void BtInsert_Click(object sender, RoutedEventArgs e)
+        {
+            if (tbFam.Text == "" || tbName.Text == "" || tbOtch.Text == "")
+            {
+                tbFam.Text = null;
+                tbName.Text = null;
+                tbOtch.Text = null;
+
+                tbOtch.Background = Brushes.Red;
+                tbName.Background = Brushes.Red;
+                tbFam.Background = Brushes.Red;
+
+                return;
+            }
+
+            string b = "";
+
+            SqlCommand count = new SqlCommand("Select Count(*) from [dbo].[Pacient]", DBConnection.connection);
+
+            DBConnection.connection.Open();
+            int id = Convert.ToInt32(count.ExecuteScalar().ToString());
+            DBConnection.connection.Close();
+
+            for (int i = 0; i < 10 - id.ToString().Length; i++)
+            {
+                b += '0';
+            }
+
+            b += (id + 1);
+
+            DBProcedures dBProcedures = new DBProcedures();
+
+            dBProcedures.spPacient_insert(tbFam.Text, tbName.Text, tbOtch.Text);
+            dgFill(QR);
+        }
+
+        private void BtDelete_Click(object sender, RoutedEventArgs e)
+        {
+            if (System.Windows.MessageBox.Show("Удалить запись?", "Удаление записи", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes)
+            {
+                DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
+
+                DBProcedures procedures = new DBProcedures();
+
+                procedures.spPacient_delete(Convert.ToInt32(dataRow["id_pacient"]));
+
+                dgFill(QR);
+            }
+        }
+
+        private void BtUpdate_Click(object sender, RoutedEventArgs e)
+        {
+            DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
+            DBProcedures procedures = new DBProcedures();
+
+            procedures.spPacient_update(Convert.ToInt32(dataRow["id_pacient"]), tbFam.Text, tbName.Text, tbOtch.Text);
+
+            dgFill(QR);
+        }
+
+        private void BtSearch_Click(object sender, RoutedEventArgs e)
+        {
+            if (chbFilter.IsChecked == true)
+            {
+                string search = tbSearch.Text.Replace("'", "''");
+                string qr = QR + $"where [fam_pacient] like '%{search}%' or [name_pacient] like '%{search}%' or" +
+                    $"[otch_pacient] like '%{search}%'";
+                dgFill(qr);
+            }
+
+            foreach (DataRowView item in dgZapis.ItemsSource)
+            {
+                if (item.Row.ItemArray[1].ToString() == tbSearch.Text || item.Row.ItemArray[2].ToString() == tbSearch.Text
+                    || item.Row.ItemArray[3].ToString() == tbSearch.Text)
+                {
+                    dgZapis.SelectedItem = item;
+                }
+            }
+        }
+
+        private void BtClose_Click(object sender, RoutedEventArgs e)
+        {
+            Close();
+        }
+
+        private void ChbFilter_Unchecked(object sender, RoutedEventArgs e)
+        {
+            dgFill(QR);
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            QR = DBConnection.qrPacient;
+            dgFill(QR);
+        }
+
+        private void ChangeSize(int X, int Y)
+        {
+            if ((X >= 0 || Y >= 0) && (X < 800 || Y < 600))
+            {
+                lblTitle.FontSize = 18;
+                lbFam.FontSize = 10;
+                lbName.FontSize = 10;
+                lbOtch.FontSize = 10;
+                btInsert.FontSize = 10;
+                btDelete.FontSize = 10;
+                btUpdate.FontSize = 10;
+                btSearch.FontSize = 10;
+                btClose.FontSize = 10;
+                chbFilter.FontSize = 10;
+            }
+            else if ((X >= 800 || Y >= 600) && (X < 1280 || Y < 1024))
+            {
+                lblTitle.FontSize = 20;
+                lbFam.FontSize = 13;
+                lbName.FontSize = 13;
+                lbOtch.FontSize = 13;
+                btInsert.FontSize = 13;
+                btDelete.FontSize = 13;
+                btUpdate.FontSize = 13;
+                btSearch.FontSize = 13;
+                btClose.FontSize = 13;
+                chbFilter.FontSize = 13;
+            }
+            else if ((X >= 1280 || Y >= 1024) && (X < 1600 || Y < 900))
+            {
+                lblTitle.FontSize = 25;
+                lbFam.FontSize = 17;
+                lbName.FontSize = 17;
+                lbOtch.FontSize = 17;
+                btInsert.FontSize = 17;
+                btDelete.FontSize = 17;
+                btUpdate.FontSize = 17;
+                btSearch.FontSize = 15;
+                btClose.FontSize = 17;
+                chbFilter.FontSize = 17;
+            }
+            else if (X >= 1920 || Y >= 1080)
+            {
+                lblTitle.FontSize = 30;
+                lbFam.FontSize = 20;
+                lbName.FontSize = 20;
+                lbOtch.FontSize = 20;
+                btInsert.FontSize = 20;
+                btDelete.FontSize = 20;
+                btUpdate.FontSize = 20;
+                btSearch.FontSize = 15;
+                btClose.FontSize = 20;
+                chbFilter.FontSize = 20;
+            }
+        }
+
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            ChangeSize((int)e.NewSize.Width, (int)e.NewSize.Height);
+        }
+    }
+}
