@@ -1,7 +1,6 @@
 using System.Data;
 using System.Windows;
 using System.Data.SqlClient;
-using System.Windows.Controls;
 
 namespace ASP
 {
@@ -56,7 +55,7 @@ namespace ASP
             DBConnection.connection.Close();
         }
 
-        public void spZapis_insert(string date_priem, string time_priem, int id_special, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
+        public void spZapis_insert(string date_priem, string time_priem, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
         {
             commandConfig("Zapis_Insert");
 

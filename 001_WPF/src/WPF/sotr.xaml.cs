@@ -63,7 +63,7 @@ namespace WPF
             }
 
             b += (id + 1);
-            dBProcedures.spSotr_insert(tbFam.Text, tbNameSotr.Text, cbDolj.Text, Convert.ToInt32(cbDolj.SelectedValue));
+            dBProcedures.spSotr_insert(tbFam.Text, tbNameSotr.Text, cbOtch.Text, Convert.ToInt32(cbDolj.SelectedValue));
 
             dgFill(QR);
         }
@@ -73,7 +73,7 @@ namespace WPF
             DBProcedures procedures = new DBProcedures();
             DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
 
-            procedures.spsotr_update(Convert.ToInt32(dataRow["id_sotr"]), tbFam.Text, tbNameSotr.Text, cbDolj.Text, Convert.ToInt32(cbDolj.SelectedValue));
+            procedures.spsotr_update(Convert.ToInt32(dataRow["id_sotr"]), tbFam.Text, tbNameSotr.Text, cbOtch.Text, Convert.ToInt32(cbDolj.SelectedValue));
             dgFill(QR);
         }
 

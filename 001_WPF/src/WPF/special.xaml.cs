@@ -89,7 +89,7 @@ namespace WPF
             if (chbFilter.IsChecked == true)
             {
                 string search = tbSearch.Text.Replace("'", "''");
-                string qr = QR + $"where [date_priem] like '%{search}%'";
+                string qr = QR + $"where [name_special] like '%{search}%'";
                 dgFill(qr);
             }
 

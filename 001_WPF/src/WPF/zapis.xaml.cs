@@ -87,7 +87,7 @@ namespace WPF
             }
             ID += countRow + 1;
             procedures.spZapis_insert(tbDate.Text, tbTime.Text, Convert.ToInt32(cbVrach.SelectedValue), Convert.ToInt32(cbTypePriem.SelectedValue),
-                Convert.ToInt32(cbPacient.SelectedValue), Convert.ToInt32(cbTypeZapis.SelectedValue), Convert.ToInt32(cbTypeZapis.SelectedValue));
+                Convert.ToInt32(cbPacient.SelectedValue), Convert.ToInt32(cbTypeZapis.SelectedValue));
             dgFill(QR);
         }
 
