@@ -344,8 +344,8 @@ namespace WPF.Modules.OrderBook
                     }
 
                     var orderBookService = new OrderBookService(wrapper);
-                    var groupedOrderBookConcurrenct = await this._orderBookService.GroupOrders(Symbol.ToUpper(), depth);
-                    Analysis = this._orderBookService.AnalyzeOrderBook(groupedOrderBookConcurrenct, depth, true, IsDiagonalComparison);
+                    var groupedOrderBookConcurrenct = await orderBookService.GroupOrders(Symbol.ToUpper(), depth);
+                    Analysis = orderBookService.AnalyzeOrderBook(groupedOrderBookConcurrenct, depth, true, IsDiagonalComparison);
                 }
                 catch (Exception oops)
                 {
@@ -358,7 +358,7 @@ namespace WPF.Modules.OrderBook
         {
             try
             {
-                var pricesString = CreateOrderFlowString(this.Analysis.OrderFlow);
+                var pricesString = CreateOrderFlowString(orderFlow);
 
                 var indicatorsCount = OrderBookSeleniumHelper.IndicatorsCount(this._driver);
 
