@@ -9,6 +9,12 @@ namespace WPF.Modules.OrderBook
 {
     partial class OrderBookModule: IModule
     {
+        public void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<OrderBookView>();
+            containerRegistry.RegisterInstance<IOrderBookService>(new OrderBookService(new CcxtWrapper(new binance())));
+        }
+
         public void OnInitialized(IContainerProvider containerProvider)
         {
         }

@@ -18,5 +18,10 @@ namespace Microsoft.Office.Interop.Word
             [return: MarshalAs(UnmanagedType.Interface)]
             get;
         }
+
+        [DispId(200)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        Table Add([In] [MarshalAs(UnmanagedType.Interface)] Range Range, [In] int NumRows, [In] int NumColumns, [In] [MarshalAs(UnmanagedType.Struct)] [Optional] ref object DefaultTableBehavior, [In] [MarshalAs(UnmanagedType.Struct)] [Optional] ref object AutoFitBehavior);
     }
 }

@@ -1,0 +1,60 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Word
+{
+    [ComImport]
+    [Guid("00020970-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    [CoClass(typeof(ApplicationClass))]
+    public interface Application
+    {
+        [DispId(6)]
+        Documents Documents
+        {
+            [DispId(6)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+
+        [DispId(3)]
+        Document ActiveDocument
+        {
+            [DispId(3)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+
+        [DispId(5)]
+        Selection Selection
+        {
+            [DispId(5)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+
+        [DispId(23)]
+        bool Visible
+        {
+            [DispId(23)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+            [DispId(23)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [param: In]
+            set;
+        }
+    }
+
+    [ComImport]
+    [Guid("000209FF-0000-0000-C000-000000000046")]
+    [ClassInterface(ClassInterfaceType.None)]
+    public class ApplicationClass
+    {
+    }
+}

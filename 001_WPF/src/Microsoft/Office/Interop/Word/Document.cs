@@ -1,0 +1,22 @@
+using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+
+namespace Microsoft.Office.Interop.Word
+{
+    [ComImport]
+    [Guid("0002096B-0000-0000-C000-000000000046")]
+    [TypeIdentifier]
+    public interface Document
+    {
+        [DispId(6)]
+        Tables Tables
+        {
+            [DispId(6)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+}

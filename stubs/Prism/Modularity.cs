@@ -1,0 +1,29 @@
+// Stand-in for Prism's modularity: modules and the catalog that lists them.
+using System;
+using System.Collections.Generic;
+using Prism.Ioc;
+
+namespace Prism.Modularity
+{
+    public interface IModule
+    {
+        void RegisterTypes(IContainerRegistry containerRegistry);
+        void OnInitialized(IContainerProvider containerProvider);
+    }
+
+    public interface IModuleCatalog
+    {
+        IModuleCatalog AddModule<T>() where T : IModule;
+    }
+
+    class ModuleCatalog : IModuleCatalog
+    {
+        internal readonly List<Type> Modules = new List<Type>();
+
+        public IModuleCatalog AddModule<T>() where T : IModule
+        {
+            Modules.Add(typeof(T));
+            return this;
+        }
+    }
+}
