@@ -98,6 +98,9 @@ namespace Tests
             Assert.Equal(new object[] { "Хирург " + tag, 90000, 36, obraz, "Высшее " + tag },
                 new[] { row[1], row["Зарплата"], row["Часы"], row[4], row[5] });
 
+            // A procedure that fails (the education is still in use) leaves the shared connection closed.
+            Assert.ThrowsAny<Exception>(() => procedures.spObraz_delete(obraz));
+
             procedures.spDolj_update(id, "Терапевт " + tag, 80000, 40, obraz);
             row = Fill(Dolj, "id_dolj", id).Single();
             Assert.Equal("Терапевт " + tag, row[1]);

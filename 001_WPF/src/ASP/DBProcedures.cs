@@ -25,8 +25,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spDolj_update(int id_dolj, string name_dolj, int zarp_dolj, int chasi_dolj, int id_obraz)
@@ -40,8 +46,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spDolj_delete(int id_dolj)
@@ -51,8 +63,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spZapis_insert(string date_priem, string time_priem, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
@@ -67,8 +85,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spZapis_update(int id_zapis, string date_priem, string time_priem, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
@@ -84,8 +108,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spZapis_delete(int id_zapis)
@@ -95,8 +125,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_zapis", id_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_zapis_insert(string type_zapis)
@@ -106,8 +142,14 @@ namespace ASP
             command.Parameters.AddWithValue("@type_zapis", type_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_zapis_update(int id_type_zapis, string type_zapis)
@@ -118,8 +160,14 @@ namespace ASP
             command.Parameters.AddWithValue("@type_zapis", type_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_zapis_delete(int id_type_zapis)
@@ -129,8 +177,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spObraz_insert(string obraz)
@@ -140,8 +194,14 @@ namespace ASP
             command.Parameters.AddWithValue("@obraz", obraz);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spObraz_update(int id_obraz,string obraz)
@@ -152,8 +212,14 @@ namespace ASP
             command.Parameters.AddWithValue("@obraz", obraz);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spObraz_delete(int id_obraz)
@@ -163,8 +229,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spSotr_insert(string fam_sotr, string name_sotr, string otch_sotr, int id_dolj)
@@ -177,8 +249,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spsotr_update(int id_sotr, string fam_sotr, string name_sotr, string otch_sotr, int id_dolj)
@@ -192,8 +270,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spSotr_delete(int id_sotr)
@@ -203,8 +287,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_sotr", id_sotr);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spPacient_insert(string fam_pacient, string name_pacient, string otch_pacient)
@@ -216,8 +306,14 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_pacient", otch_pacient);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spPacient_update(int id_pacient, string fam_pacient, string name_pacient, string otch_pacient)
@@ -230,8 +326,14 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_pacient", otch_pacient);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spPacient_delete(int id_pacient)
@@ -241,8 +343,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_pacient", id_pacient);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spSpecial_insert(string name_special)
@@ -252,8 +360,14 @@ namespace ASP
             command.Parameters.AddWithValue("@name_special", name_special);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spSpecial_update(int id_special, string name_special)
@@ -264,8 +378,14 @@ namespace ASP
             command.Parameters.AddWithValue("@name_special", name_special);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spSpecial_delete(int id_special)
@@ -275,8 +395,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_special", id_special);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_priem_insert(string type_priem)
@@ -286,8 +412,14 @@ namespace ASP
             command.Parameters.AddWithValue("@type_priem", type_priem);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_priem_update(int id_type_priem,string type_priem)
@@ -298,8 +430,14 @@ namespace ASP
             command.Parameters.AddWithValue("@type_priem", type_priem);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spType_priem_delete(int id_type_priem)
@@ -309,8 +447,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_priem", id_type_priem);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spVrach_insert(string fam_vrach, string name_vrach, string otch_vrach, int id_special)
@@ -323,8 +467,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_special", id_special);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spVrach_update(int id_vrach, string fam_vrach, string name_vrach, string otch_vrach, int id_special)
@@ -338,8 +488,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_special", id_special);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public void spVrach_delete(int id_vrach)
@@ -349,8 +505,14 @@ namespace ASP
             command.Parameters.AddWithValue("@id_vrach",id_vrach);
 
             DBConnection.connection.Open();
-            command.ExecuteNonQuery();
-            DBConnection.connection.Close();
+            try
+            {
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
         }
 
         public int Authorization(string vrach_login, string vrach_password)
@@ -362,9 +524,16 @@ namespace ASP
             command.Parameters.AddWithValue("@vrach_login", (object)vrach_login ?? System.DBNull.Value);
             command.Parameters.AddWithValue("@vrach_password", (object)vrach_password ?? System.DBNull.Value);
 
+            int ID;
             DBConnection.connection.Open();
-            int ID = System.Convert.ToInt32(command.ExecuteScalar().ToString());
-            DBConnection.connection.Close();
+            try
+            {
+                ID = System.Convert.ToInt32(command.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
 
             return ID;
         }
