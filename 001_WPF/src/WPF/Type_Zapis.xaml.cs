@@ -23,6 +23,8 @@ namespace WPF
             DBConnection dbConnection = new DBConnection();
             DBConnection.qrType_zapis = qr;
             dbConnection.Type_zapisFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            DBConnection.qrType_zapis = QR;
             dgZapis.ItemsSource = dbConnection.dtType_zapis.DefaultView;
             dgZapis.Columns[0].Visibility = Visibility.Hidden;
         }
@@ -38,9 +40,16 @@ namespace WPF
             else
             {
                 System.Data.SqlClient.SqlCommand cmc = new System.Data.SqlClient.SqlCommand("Select Count(*) from [dbo].[Type_zapis]", DBConnection.connection);
+                int conteo;
                 DBConnection.connection.Open();
-                int conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
-                DBConnection.connection.Close();
+                try
+                {
+                    conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
+                }
+                finally
+                {
+                    DBConnection.connection.Close();
+                }
                 for (int i = 0; i < 10 - (conteo.ToString().Length); i++)
                 {
                     codigo += "0";
@@ -53,6 +62,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             DataRowView row = (DataRowView)dgZapis.SelectedItems[0];
             procedures.spType_zapis_update(Convert.ToInt32(row["id_type_zapis"]), tbTypeZapis.Text);
             dgFill(QR);
@@ -60,6 +71,8 @@ namespace WPF
 
         private void BtDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             MessageBoxResult result = MessageBox.Show("Удалить запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {
@@ -153,7 +166,7 @@ namespace WPF
                     return;
                 }
             }
-            if (X >= 1920 || Y >= 1080)
+            if (X >= 1600 || Y >= 900)
             {
                 lblTitle.FontSize = 30;
                 lbTypeZapis.FontSize = 20;

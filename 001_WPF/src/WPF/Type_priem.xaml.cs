@@ -22,6 +22,8 @@ namespace WPF
             ASP.DBConnection dbConnection = new ASP.DBConnection();
             ASP.DBConnection.qrType_priem = qr;
             dbConnection.Type_priemFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            ASP.DBConnection.qrType_priem = QR;
             dgZapis.ItemsSource = dbConnection.dtType_priem.DefaultView;
             dgZapis.Columns[0].Visibility = Visibility.Hidden;
         }
@@ -36,9 +38,16 @@ namespace WPF
             {
                 string codigo = "";
                 System.Data.SqlClient.SqlCommand cmc = new System.Data.SqlClient.SqlCommand("Select Count(*) from [dbo].[Type_priem]", ASP.DBConnection.connection);
+                int conteo;
                 ASP.DBConnection.connection.Open();
-                int conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
-                ASP.DBConnection.connection.Close();
+                try
+                {
+                    conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
+                }
+                finally
+                {
+                    ASP.DBConnection.connection.Close();
+                }
                 for (int i = 0; i < 10 - (conteo.ToString().Length); i++)
                 {
                     codigo += "0";
@@ -51,6 +60,8 @@ namespace WPF
 
         private void BtDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             MessageBoxResult result = MessageBox.Show("Удалить запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {
@@ -66,6 +77,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             DataRowView row = (DataRowView)dgZapis.SelectedItems[0];
             procedures.spType_priem_update(Convert.ToInt32(row["id_type_priem"]), tbTypepriem.Text);
             dgFill(QR);
@@ -151,7 +164,7 @@ namespace WPF
                     return;
                 }
             }
-            if (X >= 1920 || Y >= 1080)
+            if (X >= 1600 || Y >= 900)
             {
                 lblTitle.FontSize = 30;
                 lbtypePriem.FontSize = 20;

@@ -23,6 +23,8 @@ namespace WPF
             DBConnection dbConnection = new DBConnection();
             DBConnection.qrVrach = qr;
             dbConnection.VrachFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            DBConnection.qrVrach = QR;
             dgZapis.ItemsSource = dbConnection.dtVrach.DefaultView;
             dgZapis.Columns[0].Visibility = Visibility.Hidden;
             dgZapis.Columns[5].Visibility = Visibility.Hidden;
@@ -31,7 +33,7 @@ namespace WPF
 
         private void BtInsert_Click(object sender, RoutedEventArgs e)
         {
-            if (tbSpec.SelectedItem == null || tbFam.Text == null || tbName.Text == null || tbOtch.Text == null || tbSpec.SelectedItem == null)
+            if (tbSpec.SelectedItem == null || tbFam.Text == "" || tbName.Text == "" || tbOtch.Text == "" || tbSpec.SelectedItem == null)
             {
                 tbName.Text = null;
                 tbName.Background = Brushes.Red;
@@ -50,9 +52,16 @@ namespace WPF
             {
                 string codigo = "";
                 System.Data.SqlClient.SqlCommand cmc = new System.Data.SqlClient.SqlCommand("Select Count(*) from [dbo].[Vrach]", ASP.DBConnection.connection);
+                int conteo;
                 ASP.DBConnection.connection.Open();
-                int conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
-                ASP.DBConnection.connection.Close();
+                try
+                {
+                    conteo = Convert.ToInt32(cmc.ExecuteScalar().ToString());
+                }
+                finally
+                {
+                    ASP.DBConnection.connection.Close();
+                }
                 for (int i = 0; i < 10 - (conteo.ToString().Length); i++)
                 {
                     codigo += "0";
@@ -65,6 +74,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0 || tbSpec.SelectedItem == null)
+                return;
             DataRowView row = (DataRowView)dgZapis.SelectedItems[0];
             procedures.spVrach_update(Convert.ToInt32(row["id_vrach"]), tbFam.Text, tbName.Text, tbOtch.Text, Convert.ToInt32(tbSpec.SelectedValue));
             dgFill(QR);
@@ -72,6 +83,8 @@ namespace WPF
 
         private void BtDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             MessageBoxResult result = MessageBox.Show("Удалить запись?", "Удаление записи", MessageBoxButton.YesNo, MessageBoxImage.Warning);
             if (result == MessageBoxResult.Yes)
             {
@@ -193,7 +206,7 @@ namespace WPF
                     return;
                 }
             }
-            if (X >= 1920 || Y >= 1080)
+            if (X >= 1600 || Y >= 900)
             {
                 lblTitle.FontSize = 30;
                 lbFam.FontSize = 20;

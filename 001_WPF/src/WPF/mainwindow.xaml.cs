@@ -24,6 +24,8 @@ namespace WPF
             ASP.DBConnection dBConnection = new ASP.DBConnection();
             ASP.DBConnection.qrDolj = qr;
             dBConnection.DoljFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            ASP.DBConnection.qrDolj = QR;
             dgDolj.ItemsSource = dBConnection.dtDolj.DefaultView;
             dgDolj.Columns[0].Visibility = Visibility.Hidden;
             dgDolj.Columns[4].Visibility = Visibility.Hidden;
@@ -73,7 +75,7 @@ namespace WPF
                 cbObraz.Background = System.Windows.Media.Brushes.Red;
                 return;
             }
-            if (Convert.ToInt32(tbZarp.Text) < 0)
+            if (!int.TryParse(tbZarp.Text, out int zarp) || zarp < 0 || !int.TryParse(tbChasi.Text, out int chasi))
             {
                 MessageBox.Show("Ошибка введенных значений");
                 return;
@@ -81,15 +83,22 @@ namespace WPF
             string ID = "";
             SqlCommand getRow = new SqlCommand
                ("Select Count(*) from [dbo].[Dolj]", ASP.DBConnection.connection);
+            Int32 countRow;
             ASP.DBConnection.connection.Open();
-            Int32 countRow = Convert.ToInt32(getRow.ExecuteScalar().ToString());
-            ASP.DBConnection.connection.Close();
+            try
+            {
+                countRow = Convert.ToInt32(getRow.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                ASP.DBConnection.connection.Close();
+            }
             for (int i = 0; i < 10 - countRow.ToString().Length; i++)
             {
                 ID += "0";
             }
             ID += countRow + 1;
-            procedures.spDolj_insert(tbNameDolj.Text, Convert.ToInt32(tbZarp.Text), Convert.ToInt32(tbChasi.Text),Convert.ToInt32(cbObraz.SelectedValue));
+            procedures.spDolj_insert(tbNameDolj.Text, zarp, chasi,Convert.ToInt32(cbObraz.SelectedValue));
             dgFill(QR); statisticFill();  cbFill();
         }
 
@@ -164,10 +173,15 @@ namespace WPF
                 cbObraz.Background = System.Windows.Media.Brushes.Red;
                 return;
             }
+            if (!int.TryParse(tbZarp.Text, out int zarp) || !int.TryParse(tbChasi.Text, out int chasi))
+            {
+                MessageBox.Show("Ошибка введенных значений");
+                return;
+            }
             if (dgDolj.SelectedItems.Count == 0)
                 return;
             DataRowView row = (DataRowView)dgDolj.SelectedItems[0];
-            procedures.spDolj_update(Convert.ToInt32(row["id_dolj"]), tbNameDolj.Text, Convert.ToInt32(tbZarp.Text), Convert.ToInt32(tbChasi.Text), Convert.ToInt32(cbObraz.SelectedValue));
+            procedures.spDolj_update(Convert.ToInt32(row["id_dolj"]), tbNameDolj.Text, zarp, chasi, Convert.ToInt32(cbObraz.SelectedValue));
             dgFill(QR); statisticFill();
         }
 
@@ -241,7 +255,7 @@ namespace WPF
                 chbFilter.FontSize = 17;
                 return;
             }
-            if (X >= 1920 || Y >= 1080)
+            if (X >= 1600 || Y >= 900)
             {
                 // very big
                 lblTitle.FontSize = 30;

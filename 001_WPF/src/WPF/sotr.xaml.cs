@@ -27,6 +27,8 @@ namespace WPF
             DBConnection dBConnection = new DBConnection();
             DBConnection.qrSotr = qr;
             dBConnection.SotrFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            DBConnection.qrSotr = QR;
             dgZapis.ItemsSource = dBConnection.dtSotr.DefaultView;
             //скрываем столбцы
             dgZapis.Columns[0].Visibility = System.Windows.Visibility.Collapsed;
@@ -53,9 +55,16 @@ namespace WPF
 
             SqlCommand count = new SqlCommand("Select Count(*) from [dbo].[Sotr]", DBConnection.connection);
 
+            int id;
             DBConnection.connection.Open();
-            int id = Convert.ToInt32(count.ExecuteScalar().ToString());
-            DBConnection.connection.Close();
+            try
+            {
+                id = Convert.ToInt32(count.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
 
             for (int i = 0; i < 10 - id.ToString().Length; i++)
             {
@@ -70,6 +79,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0 || cbDolj.SelectedItem == null)
+                return;
             DBProcedures procedures = new DBProcedures();
             DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
 
@@ -79,6 +90,8 @@ namespace WPF
 
         private void BtDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             if (System.Windows.MessageBox.Show("Удалить запись?", "Удаление записи", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes)
             {
                 DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
@@ -181,7 +194,7 @@ namespace WPF
                 btClose.FontSize = 17;
                 chbFilter.FontSize = 17;
             }
-            else if (X >= 1920 || Y >= 1080)
+            else if (X >= 1600 || Y >= 900)
             {
                 lblTitle.FontSize = 30;
                 lbFam.FontSize = 20;

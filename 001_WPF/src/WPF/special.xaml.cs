@@ -29,6 +29,8 @@ namespace WPF
             DBConnection dBConnection = new DBConnection();
             DBConnection.qrSpecial = qr;
             dBConnection.SpecialFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            DBConnection.qrSpecial = QR;
             dgZapis.ItemsSource = dBConnection.dtSpecial.DefaultView;
             //скрываем столбец идентификатора
             dgZapis.Columns[0].Visibility = System.Windows.Visibility.Collapsed;
@@ -47,9 +49,16 @@ namespace WPF
 
             SqlCommand count = new SqlCommand("Select Count(*) from [dbo].[Special]", DBConnection.connection);
 
+            int id;
             DBConnection.connection.Open();
-            int id = Convert.ToInt32(count.ExecuteScalar().ToString());
-            DBConnection.connection.Close();
+            try
+            {
+                id = Convert.ToInt32(count.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                DBConnection.connection.Close();
+            }
 
             for (int i = 0; i < 10 - id.ToString().Length; i++)
             {
@@ -63,6 +72,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
             procedures.spSpecial_update(Convert.ToInt32(dataRow["id_special"]), tbSpecial.Text);
             dgFill(QR);
@@ -70,6 +81,8 @@ namespace WPF
 
         private void BtDelete_Click(object sender, RoutedEventArgs e)
         {
+            if (dgZapis.SelectedItems.Count == 0)
+                return;
             if (System.Windows.MessageBox.Show("Удалить запись?", "Удаление записи", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Warning) == System.Windows.MessageBoxResult.Yes)
             {
                 DataRowView dataRow = (DataRowView)dgZapis.SelectedItems[0];
@@ -149,7 +162,7 @@ namespace WPF
                 btClose.FontSize = 17;
                 chbFilter.FontSize = 17;
             }
-            else if (X >= 1920 || Y >= 1080)
+            else if (X >= 1600 || Y >= 900)
             {
                 lblTitle.FontSize = 30;
                 lbSpecial.FontSize = 20;

@@ -21,6 +21,8 @@ namespace WPF
             ASP.DBConnection dBConnection = new ASP.DBConnection();
             ASP.DBConnection.qrZapis = qr;
             dBConnection.ZapisFill();
+            // Back to the base query, so that a search's filter stays with this fill alone.
+            ASP.DBConnection.qrZapis = QR;
             dgZapis.ItemsSource = dBConnection.dtZapis.DefaultView;
             dgZapis.Columns[0].Visibility = Visibility.Hidden;
             dgZapis.Columns[3].Visibility = Visibility.Hidden;
@@ -61,7 +63,7 @@ namespace WPF
             string ID = "";
             int indexVrach = cbVrach.SelectedIndex;
             int indexTypePriem = cbTypePriem.SelectedIndex;
-            if (cbPacient.SelectedItem == null || cbTypeZapis.SelectedItem == null ||
+            if (cbPacient.SelectedItem == null || cbVrach.SelectedItem == null || cbTypePriem.SelectedItem == null ||
                     cbTypeZapis.SelectedItem == null || string.IsNullOrEmpty(tbDate.Text) ||
                     string.IsNullOrEmpty(tbTime.Text) || tbDate.Text == null || tbTime.Text == null)
             {
@@ -78,9 +80,16 @@ namespace WPF
             
             SqlCommand getRow = new SqlCommand
                ("Select Count(*) from [dbo].[Zapis]", ASP.DBConnection.connection);
+            Int32 countRow;
             ASP.DBConnection.connection.Open();
-            Int32 countRow = Convert.ToInt32(getRow.ExecuteScalar().ToString());
-            ASP.DBConnection.connection.Close();
+            try
+            {
+                countRow = Convert.ToInt32(getRow.ExecuteScalar().ToString());
+            }
+            finally
+            {
+                ASP.DBConnection.connection.Close();
+            }
             for (int i = 0; i < 10 - countRow.ToString().Length; i++)
             {
                 ID += "0";
@@ -95,7 +104,8 @@ namespace WPF
 
         private void BtUpdate_Click(object sender, RoutedEventArgs e)
         {
-            if (dgZapis.SelectedItems.Count == 0)
+            if (dgZapis.SelectedItems.Count == 0 || cbVrach.SelectedItem == null || cbTypePriem.SelectedItem == null ||
+                cbPacient.SelectedItem == null || cbTypeZapis.SelectedItem == null)
                 return;
             DataRowView row = (DataRowView)dgZapis.SelectedItems[0];
             procedures.spZapis_update(Convert.ToInt32(row["id_zapis"]), tbDate.Text, tbTime.Text, Convert.ToInt32(cbVrach.SelectedValue), Convert.ToInt32(cbTypePriem.SelectedValue),
@@ -239,7 +249,7 @@ namespace WPF
                 chbFilter.FontSize = 17;
                 return;
             }
-            if (X >= 1920 || Y >= 1080)
+            if (X >= 1600 || Y >= 900)
             {
                 // very big
                 lblTitle.FontSize = 30;
