@@ -212,9 +212,17 @@ namespace WPF.Modules.OrderBook
             {
                 Task.Run(async () =>
                 {
-                    _driver = await SeleniumHelper.AttachChrome("https://www.tradingview.com", true);
-                    IsAttachedToBrowser = true;
-                    this.RefreshIndicatorsHandler();
+                    try
+                    {
+                        _driver = await SeleniumHelper.AttachChrome("https://www.tradingview.com", true);
+                        IsAttachedToBrowser = true;
+                        this.RefreshIndicatorsHandler();
+                    }
+                    catch (Exception oops)
+                    {
+                        IsAttachedToBrowser = false;
+                        MessageBox.Show(oops.Message);
+                    }
                 });
             }
             
@@ -239,11 +247,21 @@ namespace WPF.Modules.OrderBook
                     if (webException.Message.Contains("invalid session id"))
                     {
                         this.IsAttachedToBrowser = false;
+                        // Ends the old driver's process before a new one takes its place.
+                        _driver.Dispose();
+                        _driver = null;
 
                         Task.Run(async () =>
                         {
-                            _driver = await SeleniumHelper.AttachChrome("https://www.tradingview.com", true);
-                            this.IsAttachedToBrowser = true;
+                            try
+                            {
+                                _driver = await SeleniumHelper.AttachChrome("https://www.tradingview.com", true);
+                                this.IsAttachedToBrowser = true;
+                            }
+                            catch (Exception oops)
+                            {
+                                MessageBox.Show(oops.Message);
+                            }
                         });
 
                     }
@@ -286,6 +304,10 @@ namespace WPF.Modules.OrderBook
                 if (oops.Message.Contains("invalid session id"))
                 {
                     this.IsAttachedToBrowser = false;
+                }
+                else
+                {
+                    MessageBox.Show(oops.Message);
                 }
             }
             catch (Exception oops)
