@@ -315,15 +315,16 @@ namespace FendaVan.WebPluginFramework
         {
             get
             {
-                // If ParseItems throws, nothing is assigned and the next read tries the file
-                // again.
+                // If ParseItems or the check below throws, nothing is assigned and the next read
+                // tries the file again.
                 if (mRequires == null)
                 {
-                    mRequires = ParseItems("Requires", PluginRequireParser.Parse);
+                    var requires = ParseItems("Requires", PluginRequireParser.Parse);
 
                     // A content module may depend on at most one module: two Require entries throw
                     // here, while zero or one pass.
-                    if (IsContent && mRequires.Count > 1) throw new WpfException("Content Plugin '{0}' 最多依赖一个模块", Name);
+                    if (IsContent && requires.Count > 1) throw new WpfException("Content Plugin '{0}' 最多依赖一个模块", Name);
+                    mRequires = requires;
                 }
                 return mRequires;
             }

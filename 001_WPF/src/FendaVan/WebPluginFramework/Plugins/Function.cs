@@ -407,7 +407,7 @@ namespace FendaVan.WebPluginFramework.Plugins
         public static bool MatchName(string resourceName)
         {
             return System.Text.RegularExpressions.Regex.IsMatch(
-                resourceName, @"^[a-zA-Z_0-9]+.\d{4}$");
+                resourceName, @"^[a-zA-Z_0-9]+\.\d{4}$");
         }
 
         public PluginMenuResource()

@@ -281,7 +281,7 @@ namespace FendaVan.WebPluginFramework.Plugins
 
         private static IEnumerable<int> Split(string parentID)
         {
-            if (parentID.Length % 3 != 0)
+            while (parentID.Length % 3 != 0)
                 parentID = '0' + parentID;
 
             //parentID=="001002003"
