@@ -10,7 +10,7 @@ namespace WPF
     /// Shows a printer as its name and colour setting, joined by one space.
     /// </summary>
     [ValueConversion(typeof(Printer), typeof(string))]
-    public class Converter : IValueConverter
+    public class PrinterConverter : IValueConverter
     {
         public object Convert(object value, Type type, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -29,7 +29,7 @@ namespace WPF
     }
 
     [ValueConversion(typeof(Printer), typeof(string))]
-    public class Converter0 : IValueConverter
+    public class EquipmentConverter : IValueConverter
     {
         public object Convert(object value, Type type, object parameter, System.Globalization.CultureInfo culture)
         {
