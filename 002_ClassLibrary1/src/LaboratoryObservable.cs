@@ -101,16 +101,16 @@ namespace ClassLibrary1
         //фильтрация компьютеров
         public bool Computers(System.Object item)
         {
-            Computer t0 = item as Computer;
-            if (t0 != null)
+            Computer computer = item as Computer;
+            if (computer != null)
                 return true;
             return false;
         }
         //фильтрация принтеров
         public bool Printers(System.Object item)
         {
-            Printer t1 = item as Printer;
-            if (t1 != null)
+            Printer printer = item as Printer;
+            if (printer != null)
                 return true;
             return false;
         }
@@ -151,8 +151,7 @@ namespace ClassLibrary1
                 BinaryFormatter formatter = new BinaryFormatter();
                 // The binder limits which types the file may create while deserializing.
                 formatter.Binder = new LaboratoryBinder();
-                object obj = formatter.Deserialize(fs);
-                labObs = obj as LaboratoryObservable;
+                labObs = formatter.Deserialize(fs) as LaboratoryObservable;
                 // Subscriptions are not part of the stream, so the handler is attached again or
                 // IsChanged would stop tracking edits.
                 labObs.CollectionChanged += labObs.LaboratoryObservable_CollectionChanged;
