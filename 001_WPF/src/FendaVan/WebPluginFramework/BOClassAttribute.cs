@@ -62,9 +62,9 @@ namespace FendaVan.WebPluginFramework
                     // needs IBOClassProvider; either failing throws during enumeration, and
                     // provider results skip the IsBo check.
                     IBOClassProvider provider = (IBOClassProvider)Activator.CreateInstance(type);
-                    foreach (Type type2 in provider.GetBOClasses())
+                    foreach (Type providedType in provider.GetBOClasses())
                     {
-                        yield return type2;
+                        yield return providedType;
                     }
                 }
             }
