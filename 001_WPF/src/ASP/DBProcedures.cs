@@ -15,15 +15,9 @@ namespace ASP
             command.Parameters.Clear();
         }
 
-        public void spDolj_insert(string name_dolj, int zarp_dolj, int chasi_dolj, int id_obraz)
+        // Runs the configured procedure; the shared connection is closed even when it fails.
+        private void commandExecute()
         {
-            commandConfig("Dolj_Insert");
-            
-            command.Parameters.AddWithValue("@name_dolj", name_dolj);
-            command.Parameters.AddWithValue("@zarp_dolj", zarp_dolj);
-            command.Parameters.AddWithValue("@chasi_dolj", chasi_dolj);
-            command.Parameters.AddWithValue("@id_obraz", id_obraz);
-
             DBConnection.connection.Open();
             try
             {
@@ -33,6 +27,18 @@ namespace ASP
             {
                 DBConnection.connection.Close();
             }
+        }
+
+        public void spDolj_insert(string name_dolj, int zarp_dolj, int chasi_dolj, int id_obraz)
+        {
+            commandConfig("Dolj_Insert");
+            
+            command.Parameters.AddWithValue("@name_dolj", name_dolj);
+            command.Parameters.AddWithValue("@zarp_dolj", zarp_dolj);
+            command.Parameters.AddWithValue("@chasi_dolj", chasi_dolj);
+            command.Parameters.AddWithValue("@id_obraz", id_obraz);
+
+            commandExecute();
         }
 
         public void spDolj_update(int id_dolj, string name_dolj, int zarp_dolj, int chasi_dolj, int id_obraz)
@@ -45,15 +51,7 @@ namespace ASP
             command.Parameters.AddWithValue("@chasi_dolj", chasi_dolj);
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spDolj_delete(int id_dolj)
@@ -62,15 +60,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spZapis_insert(string date_priem, string time_priem, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
@@ -84,15 +74,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_pacient", id_pacient);
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spZapis_update(int id_zapis, string date_priem, string time_priem, int id_vrach, int id_type_priem, int id_pacient, int id_type_zapis)
@@ -107,15 +89,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_pacient", id_pacient);
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spZapis_delete(int id_zapis)
@@ -124,15 +98,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_zapis", id_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_zapis_insert(string type_zapis)
@@ -141,15 +107,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@type_zapis", type_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_zapis_update(int id_type_zapis, string type_zapis)
@@ -159,15 +117,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
             command.Parameters.AddWithValue("@type_zapis", type_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_zapis_delete(int id_type_zapis)
@@ -176,15 +126,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_type_zapis", id_type_zapis);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spObraz_insert(string obraz)
@@ -193,15 +135,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@obraz", obraz);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spObraz_update(int id_obraz,string obraz)
@@ -211,15 +145,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
             command.Parameters.AddWithValue("@obraz", obraz);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spObraz_delete(int id_obraz)
@@ -228,15 +154,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_obraz", id_obraz);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spSotr_insert(string fam_sotr, string name_sotr, string otch_sotr, int id_dolj)
@@ -248,15 +166,7 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_sotr", otch_sotr);
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spsotr_update(int id_sotr, string fam_sotr, string name_sotr, string otch_sotr, int id_dolj)
@@ -269,15 +179,7 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_sotr", otch_sotr);
             command.Parameters.AddWithValue("@id_dolj", id_dolj);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spSotr_delete(int id_sotr)
@@ -286,15 +188,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_sotr", id_sotr);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spPacient_insert(string fam_pacient, string name_pacient, string otch_pacient)
@@ -305,15 +199,7 @@ namespace ASP
             command.Parameters.AddWithValue("@name_pacient", name_pacient);
             command.Parameters.AddWithValue("@otch_pacient", otch_pacient);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spPacient_update(int id_pacient, string fam_pacient, string name_pacient, string otch_pacient)
@@ -325,15 +211,7 @@ namespace ASP
             command.Parameters.AddWithValue("@name_pacient", name_pacient);
             command.Parameters.AddWithValue("@otch_pacient", otch_pacient);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spPacient_delete(int id_pacient)
@@ -342,15 +220,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_pacient", id_pacient);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spSpecial_insert(string name_special)
@@ -359,15 +229,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@name_special", name_special);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spSpecial_update(int id_special, string name_special)
@@ -377,15 +239,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_special", id_special);
             command.Parameters.AddWithValue("@name_special", name_special);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spSpecial_delete(int id_special)
@@ -394,15 +248,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_special", id_special);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_priem_insert(string type_priem)
@@ -411,15 +257,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@type_priem", type_priem);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_priem_update(int id_type_priem,string type_priem)
@@ -429,15 +267,7 @@ namespace ASP
             command.Parameters.AddWithValue("@id_type_priem", id_type_priem);
             command.Parameters.AddWithValue("@type_priem", type_priem);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spType_priem_delete(int id_type_priem)
@@ -446,15 +276,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_type_priem", id_type_priem);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spVrach_insert(string fam_vrach, string name_vrach, string otch_vrach, int id_special)
@@ -466,15 +288,7 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_vrach", otch_vrach);
             command.Parameters.AddWithValue("@id_special", id_special);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spVrach_update(int id_vrach, string fam_vrach, string name_vrach, string otch_vrach, int id_special)
@@ -487,15 +301,7 @@ namespace ASP
             command.Parameters.AddWithValue("@otch_vrach", otch_vrach);
             command.Parameters.AddWithValue("@id_special", id_special);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public void spVrach_delete(int id_vrach)
@@ -504,15 +310,7 @@ namespace ASP
 
             command.Parameters.AddWithValue("@id_vrach",id_vrach);
 
-            DBConnection.connection.Open();
-            try
-            {
-                command.ExecuteNonQuery();
-            }
-            finally
-            {
-                DBConnection.connection.Close();
-            }
+            commandExecute();
         }
 
         public int Authorization(string vrach_login, string vrach_password)
